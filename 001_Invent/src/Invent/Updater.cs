@@ -1,0 +1,111 @@
+using Invent.Protocol;
+using System;
+using System.Net;
+using System.Net.Security;
+using System.Security.Cryptography.X509Certificates;
+using System.Threading.Tasks;
+using Xamarin.CommunityToolkit.Extensions;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+
+namespace Invent
+{
+    public static class Updater
+    {
+        public static async Task<bool> Download(string url, string path)
+        {
+            bool ret = true;
+            WebClient wc = new WebClient();
+
+            try
+            {
+                SysLog.WriteLine("Updater: starting to download "+url);
+                await wc.DownloadFileTaskAsync(url, path);
+                SysLog.WriteLine("Updater: file saved to "+path);
+            }
+            catch (System.Exception ex)
+            {
+                SysLog.WriteLine("Updater: " + ex.Message);
+                ret = false;
+            }
+            return ret;
+        }
+        
+        private static async Task<bool> DownloadAndExtractZip(string url, string destFolder)
+        {
+            string tempFile = System.IO.Path.GetTempFileName();
+            if (!await Download(url, tempFile))
+                return false;
+            
+            using (var archive = System.IO.Compression.ZipFile.Open(tempFile, System.IO.Compression.ZipArchiveMode.Read))
+            {
+                Utils.DeleteFilesInFolder(destFolder);
+                archive.ExtractToDirectory(destFolder, true);
+            }
+            System.IO.File.Delete(tempFile);
+            return true;
+        }
+        
+        public static async void UpdateDefaultCals()
+        {
+            bool ret = true;
+            ret &= await DownloadAndExtractZip("https://updates.example/update/v3/jetronic/defaults/defaults.zip", StorageFolders.Stock);
+            if(ret)
+                await ((VisualElement)dash_v3.App.CurrentPage).DisplayToastAsync("Updated", 1000);
+        }
+
+        public static async void UpdateApp()
+        {
+            await Task.Delay(500);
+
+            SysLog.WriteLine("UpdateApp: downloading version.txt");
+            string urlVersion = "https://updates.example/update/app/dash_v3/version.txt";
+            string versionFile = System.IO.Path.GetTempFileName();
+            if (!await Download(urlVersion, versionFile))
+            {
+                SysLog.WriteLine("UpdateApp: version.txt download failed");
+                return;
+            }
+            string newVerStr = System.IO.File.ReadAllText(versionFile);
+            System.IO.File.Delete(versionFile);
+            int newVerInt = Utils.VerToInt(newVerStr);
+            int curVerInt = Utils.VerToInt(VersionTracking.CurrentVersion);
+            if (newVerInt <= curVerInt)
+            {
+                SysLog.WriteLine("UpdateApp: no update available");
+                return;
+            }
+
+            SysLog.WriteLine("UpdateApp: downloading releasenotes.txt");
+            string urlRelNotes = "https://updates.example/update/app/dash_v3/releasenotes.txt";
+            string relnotesFile = System.IO.Path.GetTempFileName();
+            if (!await Download(urlRelNotes, relnotesFile))
+                {
+                    SysLog.WriteLine("UpdateApp: releasenotes.txt download failed");
+                    return;
+                }
+            string releasenotes = System.IO.File.ReadAllText(relnotesFile);
+            System.IO.File.Delete(relnotesFile);
+
+            var page = (Page)dash_v3.App.CurrentPage;
+            if (!await page.DisplayAlert("Application", "New version " + newVerStr + " is found.\n\n" + releasenotes.Trim() + "\n\nDownload and install now?", "Yes", "No"))
+            {
+                SysLog.WriteLine("UpdateApp: user canceled");
+                return;
+            }
+
+            SysLog.WriteLine("UpdateApp: downloading apk");
+            string urlApk = "https://updates.example/update/app/dash_v3/app.apk";
+            string appFile = System.IO.Path.GetTempFileName() + ".apk";
+            if (!await Download(urlApk, appFile))
+            {
+                SysLog.WriteLine("UpdateApp: apk download failed");
+                return;
+            }
+
+            SysLog.WriteLine("UpdateApp: installing apk");
+            await Launcher.OpenAsync(new OpenFileRequest() { File = new ReadOnlyFile(appFile) });
+            System.IO.File.Delete(appFile);
+        }
+    }
+}
