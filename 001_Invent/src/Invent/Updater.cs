@@ -1,5 +1,6 @@
 using Invent.Protocol;
 using System;
+using System.IO.Compression;
 using System.Net;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
@@ -12,6 +13,11 @@ namespace Invent
 {
     public static class Updater
     {
+        /// <summary>
+        /// The update server's base address: DASH_UPDATE_SERVER when set.
+        /// </summary>
+        static string Server => Environment.GetEnvironmentVariable("DASH_UPDATE_SERVER") ?? "https://updates.example";
+
         public static async Task<bool> Download(string url, string path)
         {
             bool ret = true;
@@ -39,6 +45,7 @@ namespace Invent
             
             using (var archive = System.IO.Compression.ZipFile.Open(tempFile, System.IO.Compression.ZipArchiveMode.Read))
             {
+                System.IO.Directory.CreateDirectory(destFolder);
                 Utils.DeleteFilesInFolder(destFolder);
                 archive.ExtractToDirectory(destFolder, true);
             }
@@ -49,7 +56,7 @@ namespace Invent
         public static async void UpdateDefaultCals()
         {
             bool ret = true;
-            ret &= await DownloadAndExtractZip("https://updates.example/update/v3/jetronic/defaults/defaults.zip", StorageFolders.Stock);
+            ret &= await DownloadAndExtractZip(Server + "/update/v3/jetronic/defaults/defaults.zip", StorageFolders.Stock);
             if(ret)
                 await ((VisualElement)dash_v3.App.CurrentPage).DisplayToastAsync("Updated", 1000);
         }
@@ -59,7 +66,7 @@ namespace Invent
             await Task.Delay(500);
 
             SysLog.WriteLine("UpdateApp: downloading version.txt");
-            string urlVersion = "https://updates.example/update/app/dash_v3/version.txt";
+            string urlVersion = Server + "/update/app/dash_v3/version.txt";
             string versionFile = System.IO.Path.GetTempFileName();
             if (!await Download(urlVersion, versionFile))
             {
@@ -77,7 +84,7 @@ namespace Invent
             }
 
             SysLog.WriteLine("UpdateApp: downloading releasenotes.txt");
-            string urlRelNotes = "https://updates.example/update/app/dash_v3/releasenotes.txt";
+            string urlRelNotes = Server + "/update/app/dash_v3/releasenotes.txt";
             string relnotesFile = System.IO.Path.GetTempFileName();
             if (!await Download(urlRelNotes, relnotesFile))
                 {
@@ -95,7 +102,7 @@ namespace Invent
             }
 
             SysLog.WriteLine("UpdateApp: downloading apk");
-            string urlApk = "https://updates.example/update/app/dash_v3/app.apk";
+            string urlApk = Server + "/update/app/dash_v3/app.apk";
             string appFile = System.IO.Path.GetTempFileName() + ".apk";
             if (!await Download(urlApk, appFile))
             {

@@ -44,8 +44,10 @@ namespace dash_v3
 
         public EcuManager()
         {
-            Logs.DataLink = DataLink;
+            // Handlers run in the order they were added: the log is saved on a disconnect before
+            // the link change clears it.
             DataLink.OnDataLinkStatusChanged += DataLink_OnLinkStatusChanged;
+            Logs.DataLink = DataLink;
         }
 
         private void SetLinkStatus(eEcuLinkStatus status)
@@ -79,6 +81,7 @@ namespace dash_v3
                 hasCal = true;
             }
 
+            Directory.CreateDirectory(StorageFolders.Log);
             string zipName = "log_" + baseName + ".zip";
             var zipFile = Path.Combine(StorageFolders.Log, zipName);
 

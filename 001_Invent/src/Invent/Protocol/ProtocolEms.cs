@@ -1,4 +1,5 @@
 using Invent.ErrorCodes;
+using EmsProtocol_v51 = EmsProtocol_v52;
 
 namespace Invent.Protocol
 {

@@ -3,8 +3,10 @@ using System.Linq;
 using Xamarin.Forms;
 using Invent.Protocol;
 using Invent.ErrorCodes;
+using Xamarin.Forms.Xaml;
 
 namespace dash_v3.Pages;
+[XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class ErrorCodesPage : ContentPage
 {
     readonly ErrorCodesVM vm = new ErrorCodesVM();
