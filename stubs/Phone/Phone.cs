@@ -58,7 +58,8 @@ namespace Phone
                 Launcher.FileOpened += path =>
                 {
                     var file = new FileInfo(path);
-                    Loop.Post(() => Note($"opened file: {file.Name} ({file.Length} bytes)"));
+                    long size = file.Length;
+                    Loop.Post(() => Note($"opened file: {file.Name} ({size} bytes)"));
                 };
 
                 Xamarin.CommunityToolkit.XCT.Init();
@@ -224,7 +225,7 @@ namespace Phone
                     var t = l.Text ?? "";
                     if (t.Length > 0 && t[0] >= '\uE000' && t[0] <= '\uF8FF') t = "lamp " + NameOf(l);
                     return "label: " + t.Replace("\n", " / ") + ColorName(l.TextColor);
-                case Button b: return $"[{b.Text}]";
+                case Button b: return $"[{(b.Text?.Length > 0 && b.Text[0] >= '\uE000' && b.Text[0] <= '\uF8FF' ? "icon " + ((int)b.Text[0]).ToString("X") : b.Text)}]";
                 case Entry en: return $"entry: {en.Text}";
                 case Switch sw: return $"switch: {(sw.IsToggled ? "on" : "off")}";
                 case RadioButton rb: return $"({(rb.IsChecked ? "x" : " ")}) {rb.Content}";
