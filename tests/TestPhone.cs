@@ -76,8 +76,8 @@ namespace Tests
             Home();
             if (Manager.LinkStatus == eEcuLinkStatus.Disconnected) return;
             Screen("tap " + Find(Screen("show"), "[" + Manager.LinkStatus + "]"));
-            Screen("answer Disconnect");
-            Assert.True(WaitFor(() => Manager.LinkStatus == eEcuLinkStatus.Disconnected));
+            var screen = Screen("answer Disconnect");
+            Assert.True(WaitFor(() => Manager.LinkStatus == eEcuLinkStatus.Disconnected), Manager.LinkStatus + "\n" + screen);
         }
     }
 

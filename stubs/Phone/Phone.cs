@@ -66,6 +66,7 @@ namespace Phone
                 App = new dash_v3.App();
                 App.ModalPushing += (s, e) => e.Modal.IsPlatformEnabled = true;
                 App.MainPage.IsPlatformEnabled = true;
+                App.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(App.MainPage)) App.MainPage.IsPlatformEnabled = true; };
                 App.SendStart();
                 return true;
             });
