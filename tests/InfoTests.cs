@@ -107,6 +107,12 @@ namespace Tests
             Assert.Equal(EInfoValueId.Boost, values.IdFromValue(values[EInfoValueId.Boost]));
             Assert.False(values.ContainsValue(new InfoVal()));
 
+            // A v52 slow block 8 with Egt1 700 and Egt2 720 (0x02D0), OilP 35.
+            values.InfoContainer.ParseInfoPacket(Info(0x52, 36, (24, 8), (30, 0xBC), (31, 0x02), (32, 0xD0), (33, 0x02), (34, 35)));
+            Assert.Equal(720, values[EInfoValueId.Egt].Value);
+            Assert.Equal("3.5", values[EInfoValueId.OilP].TextValue);
+            Assert.Equal(0, values[EInfoValueId.Rpm].Value);
+
             values.Clear();
             Assert.False(values[EInfoValueId.Rpm].IsAvailable);
             values.InfoContainer.ParseInfoPacket(Info(0x40, 50, (7, 0x88), (8, 0x13)));
