@@ -55,6 +55,7 @@ namespace Tests
         {
             Environment.SetEnvironmentVariable("DASH_UPDATE_SERVER", "http://127.0.0.1:1");
             listener.Close();
+            Directory.Delete(Root, true);
         }
     }
 
