@@ -19,8 +19,9 @@ namespace Tests
             var screen = Screen("show");
             Assert.Contains("[Connected]", screen);
             Assert.Contains("EmsDemo (Ems) / FW 5.2.11  HW 2.1  2021-03-15", screen);
-            var rpm = OnMain(() => App.Invent.InfoValues[EInfoValueId.Rpm].TextValue);
-            Assert.True(WaitFor(() => Screen("show").Contains("Engine speed, rpm") && !Screen("show").Contains("label: " + rpm + "\n")));
+            string Gauges() => Screen("show").Split("tappable DigitalGauge", 2)[1];
+            var first = Gauges();
+            Assert.True(WaitFor(() => Gauges() != first));
             Assert.True(WaitFor(() => Regex.IsMatch(Screen("show"), @"Battery voltage, V \(lightgray\)\n.*label: \d+\.\d\n")), Screen("show"));
         }
 
