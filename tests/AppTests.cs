@@ -23,6 +23,7 @@ namespace Tests
             var first = Gauges();
             Assert.True(WaitFor(() => Gauges() != first));
             Assert.True(WaitFor(() => Regex.IsMatch(Screen("show"), @"Battery voltage, V \(lightgray\)\n.*label: \d+\.\d\n")), Screen("show"));
+            Assert.True(WaitFor(() => App.Invent.InfoValues[EInfoValueId.FuelLevel].Value > 0));
         }
 
         [Fact]

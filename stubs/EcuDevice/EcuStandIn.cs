@@ -31,7 +31,7 @@ namespace EcuDevice
             Name = name;
             Address = address;
             Version = version;
-            Tables = Enumerable.Range(0, tableBlocks * 64).Select(i => (byte)(i * 7 + version)).ToArray();
+            Tables = Enumerable.Range(0, tableBlocks * 64).Select(i => (byte)(i * 7 + i / 64 + version)).ToArray();
             Params = Enumerable.Range(0, paramBlocks).Select(p => Enumerable.Range(0, 96).Select(i => (byte)(i + p * 31)).ToArray()).ToArray();
             foreach (var item in (Environment.GetEnvironmentVariable("ECU_FLAGS") ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
             {

@@ -107,7 +107,7 @@ namespace EcuDevice
                     w.Write((ushort)(9.1 / 0.1));       // TripFuelCons
                     break;
                 case 7:
-                    w.Write(new byte[7]);
+                    w.Write(new byte[8]);
                     w.Write((byte)(60 - t / 60));       // FuelLevel
                     break;
                 case 8:

@@ -27,6 +27,7 @@ namespace Phone
         readonly List<string> notes = new List<string>();
         readonly List<Element> items = new List<Element>();
         int busy;
+        bool asleep;
 
         public MainLoop Loop { get; } = new MainLoop();
         public EcuBluetoothAdapter Adapter { get; } = new EcuBluetoothAdapter();
@@ -62,7 +63,6 @@ namespace Phone
                     Loop.Post(() => Note($"opened file: {file.Name} ({size} bytes)"));
                 };
 
-                Xamarin.CommunityToolkit.XCT.Init();
                 App = new dash_v3.App();
                 App.ModalPushing += (s, e) => e.Modal.IsPlatformEnabled = true;
                 App.MainPage.IsPlatformEnabled = true;
@@ -126,9 +126,16 @@ namespace Phone
                         break;
                     case "pick": ((Picker)Item(int.Parse(w[1]))).SelectedIndex = int.Parse(w[2]); break;
                     case "answer": return Answer(rest);
-                    case "sleep": App.SendSleep(); break;
-                    case "resume": App.SendResume(); break;
-                    case "quit": Quit = true; break;
+                    case "back":
+                        if (!dash_v3.App.CurrentPage.SendBackButtonPressed() && App.MainPage.Navigation.ModalStack.Count > 0)
+                            App.MainPage.Navigation.PopModalAsync();
+                        break;
+                    case "sleep": App.SendSleep(); asleep = true; break;
+                    case "resume": App.SendResume(); asleep = false; break;
+                    case "quit":
+                        if (!asleep) App.SendSleep();
+                        Quit = true;
+                        break;
                     default: return "unknown command: " + w[0];
                 }
             }

@@ -1,6 +1,6 @@
 // The phone stand-in's start: boots the phone, starts the app, then takes one screen command a
 // line from standard input: show, tap N, text N VALUE, toggle N, pick N K, answer TEXT,
-// wait SECONDS, sleep, resume, quit.
+// wait SECONDS, back, sleep, resume, quit.
 using System;
 
 namespace Phone
@@ -15,8 +15,7 @@ namespace Phone
             while (!phone.Quit)
             {
                 var line = Console.ReadLine();
-                if (line == null) break;
-                Console.WriteLine("> " + line);
+                if (line != null) Console.WriteLine("> " + line);
                 Console.WriteLine(phone.Command(line));
             }
         }

@@ -1,5 +1,6 @@
 using System.Linq;
 using Invent;
+using Xamarin.CommunityToolkit.Initializer;
 using Xamarin.Forms;
 
 namespace dash_v3
@@ -15,6 +16,7 @@ namespace dash_v3
 
         public App()
         {
+            new XCTInitCaller().CallInit();
             Invent = new InventApp();
             MainPage = new Pages.MainPage();
         }
