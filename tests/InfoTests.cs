@@ -36,8 +36,9 @@ namespace Tests
             Assert.Equal(2.5, c.Value["KnockVoltage"]);
             Assert.False(c.Value.ContainsKey("Voltage"));
 
-            c.ParseInfoPacket(Info(0x52, 36, (24, 0), (32, 125)));
+            c.ParseInfoPacket(Info(0x52, 36, (24, 0), (26, 128), (32, 125)));
             Assert.Equal(2.5 - 2.5 * 0.05, c.Value["KnockVoltage"], 6);
+            Assert.Equal(1, c.Value["LambdaTarget"]);
             Assert.Equal(12.5, c.Value["Voltage"], 6);
             Assert.Equal(-5, c.Value["Clt"]);
 
@@ -56,10 +57,12 @@ namespace Tests
         public void V41AndV51_DecodeTheirTenByteSlowBlocks(byte version)
         {
             var c = new InfoContainer();
-            // Rpm period 5000 (0x1388), slow block 0: Voltage at 7 = 138; block 8 is 10 bytes long.
-            c.ParseInfoPacket(Info(version, 35, (6, 0x88), (7, 0x13), (13, 255), (24, 0), (32, 138)));
+            // Rpm period 5000 (0x1388), slow block 0: LambdaTarget at 2 = 128, Voltage at 7 = 138;
+            // block 8 is 10 bytes long.
+            c.ParseInfoPacket(Info(version, 35, (6, 0x88), (7, 0x13), (13, 255), (24, 0), (26, 128), (32, 138)));
             Assert.Equal(2000, c.Value["Rpm"]);
             Assert.Equal(510, c.Value["MapKpa"]);
+            Assert.Equal(1, c.Value["LambdaTarget"]);
             Assert.Equal(13.8, c.Value["Voltage"], 6);
         }
 

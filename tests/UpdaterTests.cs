@@ -115,5 +115,31 @@ namespace Tests
             Assert.Contains("* toast: Updated", screen);
             Assert.Equal(new[] { "jetronic_default.imf" }, Directory.GetFiles(StorageFolders.Stock).Select(Path.GetFileName));
         }
+
+        [Fact]
+        public void UpdateDefaultCals_WithABrokenArchive_FailsQuietlyAndLeavesNoTempFile()
+        {
+            _ = Handset;
+            using var server = new UpdateServer();
+            var zip = Path.Combine(server.Root, "update/v3/jetronic/defaults/defaults.zip");
+            File.WriteAllBytes(zip, File.ReadAllBytes(zip).Take(100).ToArray());
+            var temp = Directory.CreateTempSubdirectory("dash-temp-").FullName;
+            var onError = Handset.Loop.OnError;
+            Exception error = null;
+            Handset.Loop.OnError = ex => error = ex;
+            Environment.SetEnvironmentVariable("TMPDIR", temp);
+            try
+            {
+                Assert.DoesNotContain("toast", Run(Updater.UpdateDefaultCals));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TMPDIR", null);
+                Handset.Loop.OnError = onError;
+            }
+            Assert.Null(error);
+            Assert.Empty(Directory.GetFiles(temp));
+            Directory.Delete(temp);
+        }
     }
 }

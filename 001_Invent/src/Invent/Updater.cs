@@ -21,7 +21,7 @@ namespace Invent
         public static async Task<bool> Download(string url, string path)
         {
             bool ret = true;
-            WebClient wc = new WebClient();
+            using WebClient wc = new WebClient();
 
             try
             {
@@ -32,6 +32,7 @@ namespace Invent
             catch (System.Exception ex)
             {
                 SysLog.WriteLine("Updater: " + ex.Message);
+                System.IO.File.Delete(path);
                 ret = false;
             }
             return ret;
@@ -43,13 +44,24 @@ namespace Invent
             if (!await Download(url, tempFile))
                 return false;
             
-            using (var archive = System.IO.Compression.ZipFile.Open(tempFile, System.IO.Compression.ZipArchiveMode.Read))
+            try
             {
-                System.IO.Directory.CreateDirectory(destFolder);
-                Utils.DeleteFilesInFolder(destFolder);
-                archive.ExtractToDirectory(destFolder, true);
+                using (var archive = System.IO.Compression.ZipFile.Open(tempFile, System.IO.Compression.ZipArchiveMode.Read))
+                {
+                    System.IO.Directory.CreateDirectory(destFolder);
+                    Utils.DeleteFilesInFolder(destFolder);
+                    archive.ExtractToDirectory(destFolder, true);
+                }
             }
-            System.IO.File.Delete(tempFile);
+            catch (System.Exception ex)
+            {
+                SysLog.WriteLine("Updater: " + ex.Message);
+                return false;
+            }
+            finally
+            {
+                System.IO.File.Delete(tempFile);
+            }
             return true;
         }
         
@@ -103,7 +115,9 @@ namespace Invent
 
             SysLog.WriteLine("UpdateApp: downloading apk");
             string urlApk = Server + "/update/app/dash_v3/app.apk";
-            string appFile = System.IO.Path.GetTempFileName() + ".apk";
+            string tempFile = System.IO.Path.GetTempFileName();
+            System.IO.File.Delete(tempFile);
+            string appFile = tempFile + ".apk";
             if (!await Download(urlApk, appFile))
             {
                 SysLog.WriteLine("UpdateApp: apk download failed");

@@ -41,6 +41,7 @@ namespace dash_v3
         public EcuInfo EcuInfo;
 
         public IProtocol ActiveProtocol;
+        Task search = Task.CompletedTask;
 
         public EcuManager()
         {
@@ -189,8 +190,20 @@ namespace dash_v3
             SysLog.WriteLine("DataLinkStatusChanged: " + args.Status.ToString());
             if (args.Status == eDataLinkStatus.Connected)
             {
-                // Runs the search off the event thread without awaiting it.
-                Task.Run(async () => await SearchForEcu());
+                // Runs the search off the event thread without awaiting it, after any earlier
+                // search has ended. A search that throws ends with the ECU disconnected.
+                search = search.ContinueWith(async _ =>
+                {
+                    try
+                    {
+                        await SearchForEcu();
+                    }
+                    catch (Exception ex)
+                    {
+                        SysLog.WriteLine("SearchForEcu: " + ex.Message);
+                        SetLinkStatus(eEcuLinkStatus.Disconnected);
+                    }
+                }, TaskScheduler.Default).Unwrap();
             }
             else if (args.Status == eDataLinkStatus.Connecting)
             {

@@ -8,6 +8,7 @@ namespace Invent.Info
         int precision = 0;
         string precisionStr = GetPrecisionStr(0);
         TimeSpan calcPeriod = TimeSpan.Zero;
+        int timerCount = 0;
 
         public string Description { get; set; } = "";
         public string DescriptionEx => Description + (Unit.Length > 0 ? ", " + Unit : "");
@@ -74,10 +75,11 @@ namespace Invent.Info
             set
             {
                 calcPeriod = value;
+                int timer = ++timerCount;
                 if (calcPeriod != TimeSpan.Zero)
                 {
                     Device.StartTimer(calcPeriod, () => {
-                        if (calcPeriod == TimeSpan.Zero || TimedValueCalc == null)
+                        if (timer != timerCount || TimedValueCalc == null)
                             return false;
                         var res = TimedValueCalc(timedValues);
                         timedValues.Result = res?.Result ?? DefValue;

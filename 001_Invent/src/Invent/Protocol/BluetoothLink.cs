@@ -88,7 +88,15 @@ namespace Invent.Protocol
             // Connect must have chosen a device first. btConnection is assigned only after Connect
             // returns, so a throw leaves it null and IsConnected false.
             var newConnection = btAdapter.CreateManagedConnection(connectedDevice.Device);
-            newConnection.Connect();
+            try
+            {
+                newConnection.Connect();
+            }
+            catch
+            {
+                newConnection.Dispose();
+                throw;
+            }
             newConnection.OnRecived += onBtReceived;
             newConnection.OnStateChanged += onBtConnStateChanged;
             btConnection = newConnection;

@@ -124,7 +124,7 @@ namespace Invent.Protocol
         {
             BinaryReader reader = new BinaryReader(new MemoryStream(buf));
             val["CorrAngle"] = reader.ReadSByte();
-            val["LambdaTarget"] = reader.ReadByte();
+            val["LambdaTarget"] = 0.0078125d * reader.ReadByte();
             val["LambdaCorrFast"] = reader.ReadSByte();
             val["LambdaCorrSlow"] = reader.ReadSByte();
             val["FuelDifPKpa"] = reader.ReadUInt16();

@@ -133,7 +133,7 @@ namespace Invent.Protocol
         {
             BinaryReader stream = new BinaryReader(new MemoryStream(buf));
             val["CorrAngle"] = stream.ReadSByte();
-            val["LambdaTarget"] = stream.ReadByte();
+            val["LambdaTarget"] = stream.ReadByte() * 0.0078125;
             val["LambdaCorrFast"] = stream.ReadSByte();
             val["LambdaCorrSlow"] = stream.ReadSByte();
             val["FuelDifPKpa"] = stream.ReadUInt16();
