@@ -14,8 +14,7 @@ namespace Invent
         List<string> GetFilenames()
         {
             Directory.CreateDirectory(StorageFolders.Log);
-            var list = Directory.GetFiles(StorageFolders.Log, StorageFolders.LogFilePrefix + "*.zip").ToList() ?? new List<string>(); 
-            return list;
+            return Directory.GetFiles(StorageFolders.Log, StorageFolders.LogFilePrefix + "*.zip").ToList();
         }
 
         public List<FileListEntry> ListFiles()

@@ -70,7 +70,7 @@ namespace Invent
             bool ret = true;
             ret &= await DownloadAndExtractZip(Server + "/update/v3/jetronic/defaults/defaults.zip", StorageFolders.Stock);
             if(ret)
-                await ((VisualElement)dash_v3.App.CurrentPage).DisplayToastAsync("Updated", 1000);
+                await dash_v3.App.CurrentPage.DisplayToastAsync("Updated", 1000);
         }
 
         public static async void UpdateApp()
@@ -106,7 +106,7 @@ namespace Invent
             string releasenotes = System.IO.File.ReadAllText(relnotesFile);
             System.IO.File.Delete(relnotesFile);
 
-            var page = (Page)dash_v3.App.CurrentPage;
+            var page = dash_v3.App.CurrentPage;
             if (!await page.DisplayAlert("Application", "New version " + newVerStr + " is found.\n\n" + releasenotes.Trim() + "\n\nDownload and install now?", "Yes", "No"))
             {
                 SysLog.WriteLine("UpdateApp: user canceled");

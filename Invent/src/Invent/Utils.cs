@@ -78,9 +78,8 @@ namespace Invent
         public static void Swap<T>(ref T a, ref T b)
         {
             var c = a;
-            var d = b;
+            a = b;
             b = c;
-            a = d;
         }
         
         public static T Clamp<T>(T value, T min, T max) where T : System.IComparable<T> {
