@@ -98,7 +98,7 @@ namespace JetronicProtocol_v40
         /// Data is a fixed 96 bytes, room for ParamStruct (58) or ParamStruct2 (42). The struct
         /// marshals to 99 bytes.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 96)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = ProtocolConstants.PARAM_STRUCT_MAX_SIZE)]
         public byte[] Data;
     }
 
@@ -121,7 +121,7 @@ namespace JetronicProtocol_v40
         /// <summary>
         /// Data is a fixed 64-byte table block; the struct marshals to 67 bytes.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 64)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = ProtocolConstants.TABLES_BLOCK_SIZE)]
         public byte[] Data;
     }
 
@@ -229,7 +229,7 @@ namespace JetronicProtocol_v40
         public byte Length;
         public byte Type;
         public byte TableNum;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 64)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = ProtocolConstants.ADAPT_MAP_SIZE)]
         public byte[] Data;
     }
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
@@ -246,7 +246,7 @@ namespace JetronicProtocol_v40
         public byte Length;
         public byte Type;
         public byte ParamId;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 96)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = ProtocolConstants.PARAM_STRUCT_MAX_SIZE)]
         public byte[] Data;
     }
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
@@ -263,7 +263,7 @@ namespace JetronicProtocol_v40
         public byte Length;
         public byte Type;
         public byte BlockId;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 64)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = ProtocolConstants.TABLES_BLOCK_SIZE)]
         public byte[] Data;
     }
 
